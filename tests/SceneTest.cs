@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using Invector.CharacterController;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityStandardAssets.Characters.ThirdPerson;
+using Xunit;
+
+// The scene and the host's clock are shared, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty scene holding the GameManager, a main camera and the player at
+/// the origin; the helpers join the scripts as a level's scene would.
+/// </summary>
+public abstract class SceneTest
+{
+    protected readonly GameManager gameManager;
+    protected readonly GameObject player;
+    protected readonly vTopDownController playerController;
+    protected readonly GameObject levelFailedScreen;
+    protected readonly AudioClip clip = new AudioClip();
+
+    protected SceneTest()
+    {
+        Host.Clear();
+        levelFailedScreen = new GameObject("LevelFailed");
+        levelFailedScreen.SetActive(false);
+        gameManager = new GameObject("GameManager").AddComponent<GameManager>();
+        gameManager.levelFailedScreen = levelFailedScreen;
+        gameManager.levelEnemies = 1;
+        new GameObject("Main Camera").tag = "MainCamera";
+        player = Body("Player", "Player", Vector3.zero);
+        player.AddComponent<PlayerScript>();
+        playerController = player.AddComponent<vTopDownController>();
+        gameManager.player = player;
+    }
+
+    protected static GameObject Body(string name, string tag, Vector3 position)
+    {
+        GameObject g = new GameObject(name) { tag = tag };
+        g.transform.position = position;
+        g.AddComponent<CapsuleCollider>().center = new Vector3(0, 1, 0);
+        return g;
+    }
+
+    protected static GameObject Child(GameObject parent, string name)
+    {
+        GameObject g = new GameObject(name);
+        g.transform.position = parent.transform.position;
+        g.transform.parent = parent.transform;
+        return g;
+    }
+
+    protected EnemyAI Guard(Vector3 position)
+    {
+        GameObject g = Body("Guard", "Enemy", position);
+        g.AddComponent<Animator>();
+        g.AddComponent<HealthManager>().health = 100;
+        g.AddComponent<NavMeshAgent>().stoppingDistance = 1.5f;
+        g.AddComponent<AICharacterControl>().enabled = false;
+        g.AddComponent<Rigidbody>().isKinematic = true;
+        g.AddComponent<AudioSource>();
+        EnemyAI enemy = g.AddComponent<EnemyAI>();
+        enemy.gameManager = gameManager;
+        enemy.bloodParticle = new GameObject("Blood");
+        enemy.getHitAudio = new[] { clip };
+        enemy.forearm = Child(g, "mixamorig:RightForeArm");
+        enemy.forearm.AddComponent<BoxCollider>().isTrigger = true;
+        HitCheck hitCheck = enemy.forearm.AddComponent<HitCheck>();
+        hitCheck.eai = enemy;
+        hitCheck.HitObjectTags = new List<string> { "Player" };
+        hitCheck.damage = 10;
+        return enemy;
+    }
+}
