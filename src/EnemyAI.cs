@@ -157,6 +157,8 @@ public class EnemyAI : MonoBehaviour
 
     void OnEnable()
     {
+        // OnEnable runs before Start, so the Animator is taken here too.
+        animator = GetComponent<Animator>();
         if (startAnim != string.Empty)
         {
             animator.SetBool("StartAnim", true);
@@ -192,7 +194,7 @@ public class EnemyAI : MonoBehaviour
     public IEnumerator CheckTargetReachable()
     {
         yield return new WaitForSeconds(2);
-        if (transform.position.y > GetComponent<UnityStandardAssets.Characters.ThirdPerson.AICharacterControl>().target.transform.position.y - 2 || transform.position.y < GetComponent<UnityStandardAssets.Characters.ThirdPerson.AICharacterControl>().target.transform.position.y + 2)
+        if (transform.position.y > GetComponent<UnityStandardAssets.Characters.ThirdPerson.AICharacterControl>().target.transform.position.y + 2 || transform.position.y < GetComponent<UnityStandardAssets.Characters.ThirdPerson.AICharacterControl>().target.transform.position.y - 2)
         {
             playerDetected = false;
             GetComponent<UnityStandardAssets.Characters.ThirdPerson.AICharacterControl>().target = null;

@@ -72,4 +72,48 @@ public abstract class SceneTest
         hitCheck.damage = 10;
         return enemy;
     }
+
+    protected NPCScript Bystander(Vector3 position, params Transform[] safePoints)
+    {
+        GameObject g = Body("Bystander", "NPC", position);
+        g.AddComponent<Animator>();
+        g.AddComponent<HealthManager>().health = 100;
+        g.AddComponent<NavMeshAgent>();
+        g.AddComponent<AICharacterControl>();
+        g.AddComponent<Rigidbody>();
+        g.AddComponent<AudioSource>();
+        NPCScript npc = g.AddComponent<NPCScript>();
+        npc.gameManager = gameManager;
+        npc.bloodParticle = new GameObject("Blood");
+        npc.getHitAudio = new[] { clip };
+        npc.safePoints = safePoints;
+        return npc;
+    }
+
+    protected static Transform Point(float x, float z)
+    {
+        GameObject g = new GameObject("Point");
+        g.transform.position = new Vector3(x, 0, z);
+        return g.transform;
+    }
+
+    /// <summary>
+    /// A WeaponManagerScript on the holder, with its gun 1 above it.
+    /// </summary>
+    protected WeaponManagerScript Arm(GameObject holder, params string[] enemyTags)
+    {
+        WeaponManagerScript weapons = holder.AddComponent<WeaponManagerScript>();
+        weapons.enemyTags.AddRange(enemyTags);
+        weapons.captiveTags.Add("NPC");
+        GameObject gun = Child(holder, "Gun");
+        gun.transform.position += new Vector3(0, 1, 0);
+        gun.AddComponent<AudioSource>();
+        WeaponScript weapon = gun.AddComponent<WeaponScript>();
+        weapon.damage = 25;
+        weapon.fireSound = clip;
+        weapon.muzzleFlash = Child(gun, "MuzzleFlash");
+        weapon.muzzleFlash.SetActive(false);
+        weapons.weapons = new[] { weapon };
+        return weapons;
+    }
 }

@@ -76,7 +76,8 @@ namespace UnityEngine.Events { }
 namespace UnityEngine.AI
 {
     /// <summary>
-    /// Moves its object straight toward the destination at its speed, with no mesh to walk on.
+    /// Walks its object straight toward the destination at its speed, on its own level: there is no
+    /// mesh, so the destination's height is left out.
     /// </summary>
     public class NavMeshAgent : Behaviour
     {
@@ -84,12 +85,17 @@ namespace UnityEngine.AI
         public float stoppingDistance;
         Vector3? destination;
 
+        Vector3 destinationOnLevel
+        {
+            get { return new Vector3(destination.Value.x, transform.position.y, destination.Value.z); }
+        }
+
         /// <summary>
         /// Infinity while no destination is set.
         /// </summary>
         public float remainingDistance
         {
-            get { return destination.HasValue ? Vector3.Distance(transform.position, destination.Value) : float.PositiveInfinity; }
+            get { return destination.HasValue ? Vector3.Distance(transform.position, destinationOnLevel) : float.PositiveInfinity; }
         }
 
         public void SetDestination(Vector3 target) { destination = target; }
@@ -101,7 +107,7 @@ namespace UnityEngine.AI
         {
             if (destination.HasValue && remainingDistance > stoppingDistance)
             {
-                transform.position += (destination.Value - transform.position).normalized * Math.Min(speed * seconds, remainingDistance);
+                transform.position += (destinationOnLevel - transform.position).normalized * Math.Min(speed * seconds, remainingDistance);
             }
         }
     }
