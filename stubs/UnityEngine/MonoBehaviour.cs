@@ -24,7 +24,7 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName)
         {
-            Host.coroutines.RemoveAll(c => c.stopped = c.owner == this && c.methodName == methodName);
+            Host.coroutines.FindAll(c => c.owner == this && c.methodName == methodName).ForEach(c => c.Stop());
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace UnityEngine
         /// </summary>
         public void StopCoroutine(IEnumerator routine)
         {
-            Host.coroutines.RemoveAll(c => c.stopped = c.routine == routine);
+            Host.coroutines.FindAll(c => c.routine == routine).ForEach(c => c.Stop());
         }
     }
 
@@ -43,6 +43,12 @@ namespace UnityEngine
         internal string methodName;
         internal float resumeAt;
         internal bool stopped;
+
+        internal void Stop()
+        {
+            stopped = true;
+            Host.coroutines.Remove(this);
+        }
     }
 
     public class WaitForSeconds
