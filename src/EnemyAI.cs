@@ -200,6 +200,7 @@ public class EnemyAI : MonoBehaviour
             GetComponent<UnityStandardAssets.Characters.ThirdPerson.AICharacterControl>().target = null;
             StopCoroutine("CheckTargetReachable");
             StopCoroutine("StartPunching");
+            yield break;
         }
         StartCoroutine("CheckTargetReachable");
     }
@@ -226,7 +227,7 @@ public class EnemyAI : MonoBehaviour
                     // physics step.
                     if (!inFightingStance)
                     {
-                        StartCoroutine(StartPunching());
+                        StartCoroutine("StartPunching");
                         inFightingStance = true;
                     }
                 }
@@ -260,7 +261,8 @@ public class EnemyAI : MonoBehaviour
                 if (!wms)
                 {
                     animator.SetBool("FightStance", false);
-                    StopCoroutine(StartPunching());
+                    StopCoroutine("StartPunching");
+                    inFightingStance = false;
                 }
                 else
                 {
@@ -298,7 +300,7 @@ public class EnemyAI : MonoBehaviour
             animator.SetTrigger("Punch");
             yield return new WaitForSeconds(reHitTime);
             animator.SetTrigger("HitStick");
-            StartCoroutine(StartPunching());
+            StartCoroutine("StartPunching");
         }
     }
 
@@ -378,12 +380,11 @@ public class EnemyAI : MonoBehaviour
 	}
 
     /// <summary>
-    /// Any hit, fatal or not, starts gameManager's LevelFailed coroutine when levelFailIfKilled is
-    /// set.
+    /// The hit that kills starts gameManager's LevelFailed coroutine when levelFailIfKilled is set.
     /// </summary>
     public void GetHit(int damage, bool showBlood = true)
     {
-		if (levelFailIfKilled)
+		if (levelFailIfKilled && hm.health > 0 && hm.health <= damage)
 		{
             gameManager.StartCoroutine("LevelFailed", 1f);
 		}
@@ -448,7 +449,7 @@ public class EnemyAI : MonoBehaviour
         // behind isDead.
         if (hm.health <= 0)
         {
-            StopCoroutine(StartPunching());
+            StopCoroutine("StartPunching");
             hitting = false;
             hm.health = 0;
             if (!isDead)

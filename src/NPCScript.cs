@@ -181,8 +181,8 @@ public class NPCScript : MonoBehaviour
     }
     public void GetHit(int damage,bool showBlood = true)
     {
-        // Fails the level one second later on any hit, not only a fatal one.
-        if(levelFailIfKilled)
+        // Fails the level one second later on the hit that kills.
+        if(levelFailIfKilled && hm.health > 0 && hm.health <= damage)
         {
             gameManager.StartCoroutine("LevelFailed", 1f);
         }
@@ -210,7 +210,8 @@ public class NPCScript : MonoBehaviour
         
         StopCoroutine("runToSafe");
         isRunToSafe = false;
-        StartCoroutine("runToSafe");
+        if (!isDead)
+            StartCoroutine("runToSafe");
         animator.SetBool("StartAnim", false);
         animator.SetBool("PanicStand", true);
         animator.SetTrigger("GetHit");

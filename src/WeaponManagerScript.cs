@@ -51,9 +51,9 @@ public class WeaponManagerScript : MonoBehaviour {
             else if(enemyTags.Contains(hit.collider.tag))
             {
                 // Switching off a captive cancels the pending flight and calms the previous
-                // captive.
+                // captive, unless a miss in between has already cleared lastTarget.
                 StopCoroutine("StillLookingAtCaptive");
-                if (lookingAtCaptive)
+                if (lookingAtCaptive && lastTarget)
                 {
                     lastTarget.transform.GetComponent<NPCScript>().OutOfAim();
                     lastTarget = null;
@@ -68,7 +68,7 @@ public class WeaponManagerScript : MonoBehaviour {
                     lastTarget = null;
                 lookingAtEnemy = false;
                 StopCoroutine("StillLookingAtCaptive");
-                if(lookingAtCaptive)
+                if(lookingAtCaptive && lastTarget)
                 {
                     lastTarget.transform.GetComponent<NPCScript>().OutOfAim();
                     lastTarget = null;

@@ -38,6 +38,14 @@ public class BystanderTests : SceneTest
         Host.Run(0.02f);
         Assert.False(weapons.lookingAtEnemy);
         Assert.Null(weapons.lastTarget);
+
+        foreach (Transform aim in new[] { released.transform, Point(-20, -20), guard.transform })
+        {
+            player.transform.LookAt(aim);
+            Host.Run(0.02f);
+        }
+        Assert.True(weapons.lookingAtEnemy);
+        Assert.Same(guard.gameObject, weapons.lastTarget);
     }
 
     [Fact]
@@ -93,7 +101,7 @@ public class BystanderTests : SceneTest
         Assert.Single(bystander.GetComponent<AudioSource>().playedClips);
         Assert.NotNull(GameObject.Find("Blood(Clone)"));
         Host.Run(1);
-        Assert.True(levelFailedScreen.activeSelf);
+        Assert.False(levelFailedScreen.activeSelf);
 
         guard.playerDetected = false;
         Host.Run(2);
@@ -104,6 +112,9 @@ public class BystanderTests : SceneTest
         Assert.False(partner.isRunToSafe);
         Host.Run(1.1f);
         Assert.True(bystander.isRunToSafe);
+        bystander.GetHit(40);
+        Host.Run(1);
+        Assert.True(levelFailedScreen.activeSelf);
 
         silent.GetHit(30);
         Assert.Equal(70, silent.GetComponent<HealthManager>().health);

@@ -43,6 +43,11 @@ public class GuardTests : SceneTest
         player.transform.position = new Vector3(-20, 0, 0);
         Host.Run(0.1f);
         Assert.False(animator.GetBool("FightStance"));
+        animator.ResetTrigger("Punch");
+        Host.Run(2.5f);
+        Assert.False(animator.GetBool("Punch"));
+        Host.Run(10);
+        Assert.True(animator.GetBool("Punch"));
     }
 
     [Fact]
@@ -133,7 +138,9 @@ public class GuardTests : SceneTest
         guard.GetHit(30, false);
         Assert.False(partner.playerDetected);
         Assert.Equal(40, guard.GetComponent<HealthManager>().health);
+        Host.Run(1);
         Assert.False(levelFailedScreen.activeSelf);
+        guard.GetHit(40, false);
         Host.Run(1);
         Assert.True(levelFailedScreen.activeSelf);
     }
@@ -242,6 +249,9 @@ public class GuardTests : SceneTest
     [Fact]
     public void J9_ChaseEndsOnlyWhenThePlayerIsOnAnotherLevel()
     {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.autoTargetPlayer = true;
         Host.Run(0.02f);
@@ -255,6 +265,9 @@ public class GuardTests : SceneTest
         Host.Run(2);
         Assert.False(guard.playerDetected);
         Assert.Null(guard.GetComponent<AICharacterControl>().target);
+        Host.Run(4);
+        Console.SetOut(console);
+        Assert.Equal("", log.ToString());
     }
 
     [Fact]
