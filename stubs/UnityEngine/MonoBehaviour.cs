@@ -26,14 +26,6 @@ namespace UnityEngine
         {
             Host.coroutines.FindAll(c => c.owner == this && c.methodName == methodName).ForEach(c => c.Stop());
         }
-
-        /// <summary>
-        /// Stops only the coroutine running this very enumerator; a fresh one stops nothing.
-        /// </summary>
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Host.coroutines.FindAll(c => c.routine == routine).ForEach(c => c.Stop());
-        }
     }
 
     public sealed class Coroutine
