@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityStandardAssets.Characters.ThirdPerson;
@@ -249,9 +247,6 @@ public class GuardTests : SceneTest
     [Fact]
     public void J9_ChaseEndsOnlyWhenThePlayerIsOnAnotherLevel()
     {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.autoTargetPlayer = true;
         Host.Run(0.02f);
@@ -266,16 +261,12 @@ public class GuardTests : SceneTest
         Assert.False(guard.playerDetected);
         Assert.Null(guard.GetComponent<AICharacterControl>().target);
         Host.Run(4);
-        Console.SetOut(console);
         Assert.Equal("", log.ToString());
     }
 
     [Fact]
     public void J10_StartAnimationPlaysAtStartAndWhenReEnabled()
     {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.startAnim = "Sitting";
         NPCScript bystander = Bystander(new Vector3(-6, 0, 0));
@@ -283,7 +274,6 @@ public class GuardTests : SceneTest
         Animator animator = guard.GetComponent<Animator>();
 
         Host.Run(0.02f);
-        Console.SetOut(console);
         Assert.Equal("", log.ToString());
         Assert.True(animator.GetBool("StartAnim"));
         Assert.Equal("Sitting", animator.playedState);

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Invector.CharacterController;
 using UnityEngine;
 using UnityEngine.AI;
@@ -10,10 +12,13 @@ using Xunit;
 
 /// <summary>
 /// Each test starts from an empty scene holding the GameManager, a main camera and the player at
-/// the origin; the helpers join the scripts as a level's scene would.
+/// the origin; the helpers join the scripts as a level's scene would. The console, where the
+/// stand-in writes the scripts' exceptions, goes to log for the test.
 /// </summary>
-public abstract class SceneTest
+public abstract class SceneTest : IDisposable
 {
+    readonly TextWriter console = Console.Out;
+    protected readonly StringWriter log = new StringWriter();
     protected readonly GameManager gameManager;
     protected readonly GameObject player;
     protected readonly vTopDownController playerController;
@@ -22,6 +27,7 @@ public abstract class SceneTest
 
     protected SceneTest()
     {
+        Console.SetOut(log);
         Host.Clear();
         levelFailedScreen = new GameObject("LevelFailed");
         levelFailedScreen.SetActive(false);
@@ -33,6 +39,11 @@ public abstract class SceneTest
         player.AddComponent<PlayerScript>();
         playerController = player.AddComponent<vTopDownController>();
         gameManager.player = player;
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
     }
 
     protected static GameObject Body(string name, string tag, Vector3 position)
