@@ -124,7 +124,7 @@ public class EnemyAI : MonoBehaviour
     /// </summary>
     public bool partnersAlerted;
 
-    SpriteRenderer[] s;
+    SpriteRenderer[] spriteRenderers;
 
     /// <summary>
     /// FixedUpdate reads nma.enabled every step, so a NavMeshAgent is required.
@@ -582,8 +582,8 @@ public class EnemyAI : MonoBehaviour
                 GetComponent<NavMeshAgent>().enabled = false;
             }
 
-            s = gameObject.GetComponentsInChildren<SpriteRenderer>();
-            foreach (SpriteRenderer spriteRenderer in s)
+            spriteRenderers = gameObject.GetComponentsInChildren<SpriteRenderer>();
+            foreach (SpriteRenderer spriteRenderer in spriteRenderers)
             {
                 // Matched by exact object name; renaming the child stops it from being hidden.
                 if (spriteRenderer.transform.name == "radarSprite")

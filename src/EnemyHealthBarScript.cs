@@ -12,7 +12,7 @@ public class EnemyHealthBarScript : MonoBehaviour
     public int health;
     public Transform myTransform;
     public HealthManager hm;
-    public Vector3 guu;
+    public Vector3 healthScale;
 
     void Start()
     {
@@ -33,8 +33,8 @@ public class EnemyHealthBarScript : MonoBehaviour
                 mainCam = GameObject.FindGameObjectWithTag("MainCamera");
             }
             health = hm.health;
-            guu = new Vector3(((float)health / (float)maxHealth), 1f, 1f);
-            myTransform.localScale = guu;
+            healthScale = new Vector3(((float)health / (float)maxHealth), 1f, 1f);
+            myTransform.localScale = healthScale;
             myTransform.LookAt(mainCam.transform);
         }
         else

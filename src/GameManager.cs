@@ -14,7 +14,7 @@ public class GameManager : MonoBehaviour
     public int levelEnemies;
 
     public int dynamicProps_Destroyed;
-    public int dnamicProps_Number;
+    public int dynamicProps_Number;
 
     public void EnemyKilled()
     {

@@ -21,7 +21,7 @@ public class NPCScript : MonoBehaviour
     private NavMeshAgent nma;
     private HealthManager hm;
     private AICharacterControl aicc;
-    private SpriteRenderer[] s;
+    private SpriteRenderer[] spriteRenderers;
     public GameObject bloodParticle;
     public bool isDead;
     public bool canBeHit = true;
@@ -278,7 +278,7 @@ public class NPCScript : MonoBehaviour
                 }
             }
             #endregion
-            #region Enable Hpbjects
+            #region Enable Objects
             for (int i = 0; i < enableObject.Length; i++)
             {
                 if (enableAfter[i] == EnableAfter.AllEnemiesKilled)
@@ -351,8 +351,8 @@ public class NPCScript : MonoBehaviour
 
             if(GetComponent<Rigidbody>())
                 GetComponent<Rigidbody>().isKinematic = true;
-            s = gameObject.GetComponentsInChildren<SpriteRenderer>();
-            foreach (SpriteRenderer r in s)
+            spriteRenderers = gameObject.GetComponentsInChildren<SpriteRenderer>();
+            foreach (SpriteRenderer r in spriteRenderers)
             {
                 if (r.transform.name == "radarSprite")
                 {

@@ -9,7 +9,7 @@ public class PropHealth : MonoBehaviour
     public float propHealth;
     public GameObject[] enabledObjects;
     public GameObject[] disabledObjects;
-    private SpriteRenderer[] s;
+    private SpriteRenderer[] spriteRenderers;
     public bool isDestroyed;
     public AudioClip hitSound;
     public bool isDynamicPropNoIncrement;
@@ -71,14 +71,14 @@ public class PropHealth : MonoBehaviour
                     gm.DynamicPropsDestroyed();
                 }
                 //instantiate the items
-                #region Enable Hpbjects
+                #region Enable Objects
                 for (int i = 0; i < enabledObjects.Length; i++)
                 {
                     // enableAfter and disableAfter pair by index with their object arrays and must
                     // be at least as long.
                     if (enableAfter[i] == EnableAfter.AllPropsDestroyed)
                     {
-                        if (gm.dynamicProps_Destroyed == gm.dnamicProps_Number)
+                        if (gm.dynamicProps_Destroyed == gm.dynamicProps_Number)
                         {
                             enabledObjects[i].SetActive(true);
                         }
@@ -103,7 +103,7 @@ public class PropHealth : MonoBehaviour
                 {
                     if (disableAfter[i] == DisableAfter.AllPropsDestroyedDisableAfter)
                     {
-                        if (gm.dynamicProps_Destroyed == gm.dnamicProps_Number)
+                        if (gm.dynamicProps_Destroyed == gm.dynamicProps_Number)
                         {
                             disabledObjects[i].SetActive(false);
                         }
@@ -121,8 +121,8 @@ public class PropHealth : MonoBehaviour
                         disabledObjects[i].SetActive(false);
                     }
                 }
-                s = gameObject.GetComponentsInChildren<SpriteRenderer>();
-                foreach (SpriteRenderer r in s)
+                spriteRenderers = gameObject.GetComponentsInChildren<SpriteRenderer>();
+                foreach (SpriteRenderer r in spriteRenderers)
                 {
                     if (r.transform.name == "radarSprite")
                     {

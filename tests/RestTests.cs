@@ -32,7 +32,7 @@ public class RestTests : SceneTest
         health.propHealth = 1.5f;
         health.isDynamicPropNoIncrement = true;
         health.hitSound = clip;
-        gameManager.dnamicProps_Number = 1;
+        gameManager.dynamicProps_Number = 1;
         GameObject[] shown = { new GameObject("All"), new GameObject("One"), new GameObject("Two"), new GameObject("This") };
         GameObject[] hidden = { new GameObject("All"), new GameObject("One"), new GameObject("Two"), new GameObject("This") };
         foreach (GameObject g in shown) g.SetActive(false);
