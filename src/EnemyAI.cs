@@ -243,7 +243,7 @@ public class EnemyAI : MonoBehaviour
 
                         // At most one shot per physics step, and only while wms reports it is
                         // looking at an enemy.
-                        if ((bulletsPerBurst > 0))
+                        if (bulletsPerBurst > 0)
                         {
                             if(bulletsPerBurst == 1)
                             {

@@ -17,7 +17,7 @@ public class EnemyHealthBarScript : MonoBehaviour
     void Start()
     {
         myTransform = GetComponent<Transform>();
-        hm = transform.parent.transform.parent.GetComponent<HealthManager>();
+        hm = transform.parent.parent.GetComponent<HealthManager>();
         // Taken once. With 200 at Start and 50 left, x scale is 0.25. A starting health of 0
         // destroys the bar before any division.
         maxHealth = hm.health;
@@ -33,7 +33,7 @@ public class EnemyHealthBarScript : MonoBehaviour
                 mainCam = GameObject.FindGameObjectWithTag("MainCamera");
             }
             health = hm.health;
-            healthScale = new Vector3(((float)health / (float)maxHealth), 1f, 1f);
+            healthScale = new Vector3((float)health / maxHealth, 1f, 1f);
             myTransform.localScale = healthScale;
             myTransform.LookAt(mainCam.transform);
         }

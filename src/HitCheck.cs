@@ -13,7 +13,6 @@ public class HitCheck : MonoBehaviour
     public List<string> HitObjectTags;
 
     public int damage;
-    Damage dmg;
 
     void Start()
     {

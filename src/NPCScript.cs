@@ -249,8 +249,7 @@ public class NPCScript : MonoBehaviour
                     // count already being updated for this kill.
                     if (gameManager.enemiesDefeated == gameManager.levelEnemies)
                     {
-                        GameObject g;
-                        g = Instantiate(instantiateObject[i].gameObject);
+                        GameObject g = Instantiate(instantiateObject[i].gameObject);
                         g.transform.position = new Vector3(transform.position.x, transform.position.y + 0.1f, transform.position.z);
                         g.SetActive(true);
                     }
@@ -262,8 +261,7 @@ public class NPCScript : MonoBehaviour
                     // it never triggers.
                     if (gameManager.enemiesDefeated == numberOfEnemies1[i])
                     {
-                        GameObject g;
-                        g = Instantiate(instantiateObject[i].gameObject);
+                        GameObject g = Instantiate(instantiateObject[i].gameObject);
                         g.transform.position = new Vector3(transform.position.x, transform.position.y + 0.1f, transform.position.z);
                         g.SetActive(true);
                     }
@@ -271,8 +269,7 @@ public class NPCScript : MonoBehaviour
 
                 else if (instantiateAfter[i] == EnableAfter.ThisEnemyKilled)
                 {
-                    GameObject g;
-                    g = Instantiate(instantiateObject[i].gameObject);
+                    GameObject g = Instantiate(instantiateObject[i].gameObject);
                     g.transform.position = new Vector3(transform.position.x, transform.position.y + 0.1f, transform.position.z);
                     g.SetActive(true);
                 }

@@ -10,7 +10,6 @@ public class WeaponManagerScript : MonoBehaviour {
 
     public WeaponScript[] weapons;
     public int currentWeapon;
-    private LineRenderer weaponAimLineRenderer;
 
     public List<string> captiveTags;
     public List<string> enemyTags;
@@ -26,8 +25,6 @@ public class WeaponManagerScript : MonoBehaviour {
 	void FixedUpdate ()
     {
         RaycastHit hit;
-        // fireLocation is computed but the cast below starts from the weapon position itself.
-        Vector3 fireLocation = new Vector3(weapons[currentWeapon].transform.position.x,weapons[currentWeapon].transform.position.y + 0.5f, weapons[currentWeapon].transform.position.z);
         if (Physics.SphereCast(weapons[currentWeapon].transform.position, 0.1f, weapons[currentWeapon].transform.forward, out hit, 100f))
         {
             if (captiveTags.Contains(hit.collider.tag))

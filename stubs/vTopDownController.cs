@@ -14,9 +14,4 @@ namespace Invector.CharacterController
             currentHealth -= damage;
         }
     }
-
-    /// <summary>
-    /// Empty: HitCheck only declares a field of it.
-    /// </summary>
-    public class Damage { }
 }

@@ -43,8 +43,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Component { }
 
-    public class LineRenderer : Component { }
-
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
