@@ -6,7 +6,7 @@ using Xunit;
 public class BystanderTests : SceneTest
 {
     [Fact]
-    public void J11_AimedAtBystanderPanicsFleesAfterTwoSecondsAndCalmsWhenAimMovesOn()
+    public void AimedAtBystanderPanicsFleesAfterTwoSecondsAndCalmsWhenAimMovesOn()
     {
         WeaponManagerScript weapons = Arm(player, "Enemy");
         NPCScript held = Bystander(new Vector3(0, 0, 5), Point(20, 5));
@@ -49,7 +49,7 @@ public class BystanderTests : SceneTest
     }
 
     [Fact]
-    public void J12_FleeingBystanderPicksAnotherSafePointAndHandsThePlayerToAGuard()
+    public void FleeingBystanderPicksAnotherSafePointAndHandsThePlayerToAGuard()
     {
         NPCScript bystander = Bystander(new Vector3(0, 0, 5), Point(10, 0), Point(-10, 0), Point(0, 10));
         NPCScript loner = Bystander(new Vector3(0, 0, -5), Point(0, -10));
@@ -79,7 +79,7 @@ public class BystanderTests : SceneTest
     }
 
     [Fact]
-    public void J13_HitBystanderAlertsPartnersOnceAndFleesFiveSecondsAfterTheLastHit()
+    public void HitBystanderAlertsPartnersOnceAndFleesFiveSecondsAfterTheLastHit()
     {
         NPCScript bystander = Bystander(new Vector3(0, 0, 5), Point(0, 20));
         NPCScript partner = Bystander(new Vector3(5, 0, 5), Point(20, 20));
@@ -122,7 +122,7 @@ public class BystanderTests : SceneTest
     }
 
     [Fact]
-    public void J14_DeadBystanderRunsTheLevelRulesOnceAndStops()
+    public void DeadBystanderRunsTheLevelRulesOnceAndStops()
     {
         NPCScript bystander = Bystander(new Vector3(0, 0, 5), Point(0, 20));
         NPCScript run = Bystander(new Vector3(5, 0, 5), Point(20, 20));

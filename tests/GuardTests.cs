@@ -6,7 +6,7 @@ using Xunit;
 public class GuardTests : SceneTest
 {
     [Fact]
-    public void J1_AutoTargetingGuardClosesOnThePlayer()
+    public void AutoTargetingGuardClosesOnThePlayer()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.autoTargetPlayer = true;
@@ -19,7 +19,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J2_UnarmedGuardInReachPunchesThenHitsStickAndRepeats()
+    public void UnarmedGuardInReachPunchesThenHitsStickAndRepeats()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.autoTargetPlayer = true;
@@ -49,7 +49,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J3_ForearmHurtsThePlayerOncePerHittingWindow()
+    public void ForearmHurtsThePlayerOncePerHittingWindow()
     {
         EnemyAI guard = Guard(new Vector3(1, 0, 0));
         Collider playerCollider = player.GetComponent<Collider>();
@@ -75,7 +75,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J4_ArmedGuardAimsFiresThreeShotsThenOneEveryFiveSecondsAndHurtsItsTarget()
+    public void ArmedGuardAimsFiresThreeShotsThenOneEveryFiveSecondsAndHurtsItsTarget()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.autoTargetPlayer = true;
@@ -109,7 +109,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J5_HitGuardBleedsLosesHealthTurnsAggressiveAlertsPartnersOnceAndFailsTheLevel()
+    public void HitGuardBleedsLosesHealthTurnsAggressiveAlertsPartnersOnceAndFailsTheLevel()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         EnemyAI partner = Guard(new Vector3(-6, 0, 0));
@@ -144,7 +144,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J6_DeadGuardCountsOnceRunsTheLevelRulesAndStops()
+    public void DeadGuardCountsOnceRunsTheLevelRulesAndStops()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         GameObject exit = new GameObject("Exit"), later = new GameObject("Later"), door = new GameObject("Door"), pickup = new GameObject("Pickup");
@@ -198,7 +198,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J7_AlertedPartnersPanicAndFleeOrChaseWhileTheDeadStayStill()
+    public void AlertedPartnersPanicAndFleeOrChaseWhileTheDeadStayStill()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         EnemyAI partner = Guard(new Vector3(-6, 0, 0));
@@ -228,7 +228,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J8_ClickedGuardIsFacedByThePlayerAndItsWeaponHitsIt()
+    public void ClickedGuardIsFacedByThePlayerAndItsWeaponHitsIt()
     {
         EnemyAI guard = Guard(new Vector3(3, 0, 3));
         WeaponManagerScript weapons = Arm(player, "Enemy");
@@ -245,7 +245,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J9_ChaseEndsOnlyWhenThePlayerIsOnAnotherLevel()
+    public void ChaseEndsOnlyWhenThePlayerIsOnAnotherLevel()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.autoTargetPlayer = true;
@@ -265,7 +265,7 @@ public class GuardTests : SceneTest
     }
 
     [Fact]
-    public void J10_StartAnimationPlaysAtStartAndWhenReEnabled()
+    public void StartAnimationPlaysAtStartAndWhenReEnabled()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.startAnim = "Sitting";

@@ -27,7 +27,7 @@ public class VisionTests : SceneTest
     }
 
     [Fact]
-    public void J15_FrontVisionSeesThePlayerOnlyInItsTriggerAndPastNoWall()
+    public void FrontVisionSeesThePlayerOnlyInItsTriggerAndPastNoWall()
     {
         EnemyAI guard = PatrollingGuard(new Vector3(6, 0, 0));
         NPCScript partner = Bystander(new Vector3(-6, 0, 0), Point(-20, 0));
@@ -61,7 +61,7 @@ public class VisionTests : SceneTest
     }
 
     [Fact]
-    public void J16_CameraSightingShowsTheCaughtTextFailsTheLevelAndSetsItsGuardChasing()
+    public void CameraSightingShowsTheCaughtTextFailsTheLevelAndSetsItsGuardChasing()
     {
         PlayerDetected camera = Vision(Body("CCTV", "Untagged", new Vector3(0, 2, 6)), PlayerDetected.VisionType.Camera);
         EnemyAI guard = PatrollingGuard(new Vector3(6, 0, 0));
@@ -82,7 +82,7 @@ public class VisionTests : SceneTest
     }
 
     [Fact]
-    public void J17_RunOnSightSendsTheParentAwayAndFailsTheLevelTwoSecondsLater()
+    public void RunOnSightSendsTheParentAwayAndFailsTheLevelTwoSecondsLater()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         guard.GetComponent<AICharacterControl>().enabled = true;
@@ -102,7 +102,7 @@ public class VisionTests : SceneTest
     }
 
     [Fact]
-    public void J18_RearVisionCatchesAStandingPlayerWithoutSightButNotACrouchingOne()
+    public void RearVisionCatchesAStandingPlayerWithoutSightButNotACrouchingOne()
     {
         EnemyAI guard = PatrollingGuard(new Vector3(6, 0, 0));
         PlayerDetected vision = Vision(guard.gameObject, PlayerDetected.VisionType.RearVision);
@@ -124,7 +124,7 @@ public class VisionTests : SceneTest
     }
 
     [Fact]
-    public void J19_PatrolWalksRoundItsPointsInALoop()
+    public void PatrolWalksRoundItsPointsInALoop()
     {
         EnemyAI guard = Guard(new Vector3(0, 0, 5));
         Transform[] points = { Point(5, 5), Point(5, 10), Point(0, 10) };

@@ -1,10 +1,10 @@
 using UnityEngine;
 using Xunit;
 
-public class RestTests : SceneTest
+public class PropAndUiTests : SceneTest
 {
     [Fact]
-    public void J20_HealthBarScalesWithHealthFacesTheCameraAndGoesAtZero()
+    public void HealthBarScalesWithHealthFacesTheCameraAndGoesAtZero()
     {
         EnemyAI guard = Guard(new Vector3(6, 0, 0));
         GameObject bar = Child(Child(guard.gameObject, "Canvas"), "HealthBar");
@@ -24,7 +24,7 @@ public class RestTests : SceneTest
     }
 
     [Fact]
-    public void J21_PropLosesHealthToHitBoxesThenIsDestroyedOnceWithItsRules()
+    public void PropLosesHealthToHitBoxesThenIsDestroyedOnceWithItsRules()
     {
         GameObject prop = new GameObject("Crate");
         prop.AddComponent<AudioSource>();
@@ -65,7 +65,7 @@ public class RestTests : SceneTest
     }
 
     [Fact]
-    public void J22_PlayAnimOpensAClosedTweenAndClosesAnOpenOne()
+    public void PlayAnimOpensAClosedTweenAndClosesAnOpenOne()
     {
         GameObject panel = new GameObject("Panel");
         panel.SetActive(false);
@@ -80,7 +80,7 @@ public class RestTests : SceneTest
     }
 
     [Fact]
-    public void J23_LevelFailedShowsItsScreenAfterTheDelay()
+    public void LevelFailedShowsItsScreenAfterTheDelay()
     {
         gameManager.StartCoroutine("LevelFailed", 2f);
         Host.Run(1.9f);
